@@ -237,14 +237,17 @@ namespace MediaPlayer
 
         private void TimerChkIdle_Tick(object sender, EventArgs e)
         {
-            // When the player is not playing and the cursor is hidden, the cursor and controls are
-            // restored and the timer stops itself. Otherwise the idle check runs.
-            if ((this.player.State == Vlc.DotNet.Core.Interops.Signatures.MediaStates.Paused 
+            // When the player is not playing, the cursor (if hidden) and controls are restored and
+            // the timer stops itself. Otherwise the idle check runs.
+            if (this.player.State == Vlc.DotNet.Core.Interops.Signatures.MediaStates.Paused 
                 || this.player.State == Vlc.DotNet.Core.Interops.Signatures.MediaStates.Stopped
-                || this.player.State == Vlc.DotNet.Core.Interops.Signatures.MediaStates.NothingSpecial) && this.mouseIsHide)
+                || this.player.State == Vlc.DotNet.Core.Interops.Signatures.MediaStates.NothingSpecial)
             {
-                Cursor.Show();
-                this.mouseIsHide = false;
+                if (this.mouseIsHide)
+                {
+                    Cursor.Show();
+                    this.mouseIsHide = false;
+                }
                 this.panelControls.Visible = true;
                 this.timerChkIdle.Enabled = false;
             }
@@ -744,21 +747,19 @@ namespace MediaPlayer
         public void Play()
         {
             this.player.Play();
-            // The idle timer runs only while playing. Stop and pause disable it, so the controls
-            // stay visible.
+            // The idle timer runs while playing. After Stop or pause its next tick shows the
+            // controls again and disables it.
             this.timerChkIdle.Enabled = true;
         }
         
         public void Stop()
         {
             this.player.Stop();
-            this.timerChkIdle.Enabled = false;
         }
         
         public void pause()
         {
             this.player.Pause();
-            this.timerChkIdle.Enabled = false;
         }
 
         [DllImport("user32.dll")]

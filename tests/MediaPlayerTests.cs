@@ -25,6 +25,13 @@ namespace MediaPlayer.Tests
         public readonly Panel Parent = new Panel();
         public readonly MediaPlayer Player = new MediaPlayer();
 
+        static Host()
+        {
+            // libvlc's mute and volume need a working sound output; a machine without a sound card
+            // gets ALSA's null device.
+            Environment.SetEnvironmentVariable("ALSA_CONFIG_PATH", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "asound.conf"));
+        }
+
         public Host(MetroStyleManager styleManager = null)
         {
             this.Form.ClientSize = new Size(480, 360);
@@ -271,6 +278,23 @@ namespace MediaPlayer.Tests
                 Host.Click(picFullscreen);
                 Assert.Same(host.Parent, panelVLC.Parent);
                 Assert.Equal(0, picFullscreen.Tag);
+            }
+        }
+
+        [Fact]
+        public void IdleInputHidesTheControlBarWhilePlaying()
+        {
+            using (Host host = new Host())
+            {
+                Panel panelControls = host.Field<Panel>("panelControls");
+                host.PlayUntilPlaying();
+                // Moving the pointer, away from the player, is input.
+                Cursor.Position = new Point(1200, 1000);
+                DateTime input = DateTime.Now;
+                Host.WaitFor(() => !panelControls.Visible, "the bar to hide", 5000);
+                Assert.InRange((DateTime.Now - input).TotalSeconds, 2.9, 4.5);
+                host.Player.pause();
+                Host.WaitFor(() => panelControls.Visible, "the bar after pause()", 2000);
             }
         }
     }
