@@ -111,7 +111,7 @@ namespace MediaPlayer
                 // The file name is title, then the local time, as .jpg. The time format has no
                 // separators and a 12-hour hour, so two different moments can produce the same
                 // name.
-                FileInfo destination = new FileInfo(this.snapShotLocation + "\\" + this.title + "_" + DateTime.Now.ToString("dMyyhms") + ".jpg");
+                FileInfo destination = new FileInfo(Path.Combine(this.snapShotLocation, this.title + "_" + DateTime.Now.ToString("dMyyhms") + ".jpg"));
                 this.player.TakeSnapshot(destination);
             }
             catch

@@ -282,6 +282,22 @@ namespace MediaPlayer.Tests
         }
 
         [Fact]
+        public void CameraButtonSavesTheFrameInTheSnapshotFolder()
+        {
+            using (Host host = new Host())
+            {
+                string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(folder);
+                host.Player.snapShotLocation = folder;
+                host.PlayUntilPlaying();
+                Host.WaitFor(() => host.Field<MetroTrackBar>("trackTime").Value >= 1, "a frame");
+                Host.Click(host.Button("Take SnapShot"));
+                Host.WaitFor(() => Directory.GetFiles(folder, "clip_*.jpg").Length == 1, "the snapshot", 5000);
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void IdleInputHidesTheControlBarWhilePlaying()
         {
             using (Host host = new Host())
