@@ -83,12 +83,12 @@ namespace Vlc.DotNet.Core
             this.player = new LibVLCSharp.Shared.MediaPlayer(this.libVlc);
             this.Audio = new VlcAudio(this.player);
 
-            this.player.Playing += (s, e) => this.Raise(() => this.Playing?.Invoke(this, new VlcMediaPlayerPlayingEventArgs()));
-            this.player.Paused += (s, e) => this.Raise(() => this.Paused?.Invoke(this, new VlcMediaPlayerPausedEventArgs()));
-            this.player.Stopped += (s, e) => this.Raise(() => this.Stopped?.Invoke(this, new VlcMediaPlayerStoppedEventArgs()));
-            this.player.EndReached += (s, e) => this.Raise(() => this.EndReached?.Invoke(this, new VlcMediaPlayerEndReachedEventArgs()));
-            this.player.LengthChanged += (s, e) => this.Raise(() => this.LengthChanged?.Invoke(this, new VlcMediaPlayerLengthChangedEventArgs(e.Length)));
-            this.player.TimeChanged += (s, e) => this.Raise(() => this.TimeChanged?.Invoke(this, new VlcMediaPlayerTimeChangedEventArgs(e.Time)));
+            this.player.Playing += (s, e) => this.events.Add(() => this.Playing?.Invoke(this, new VlcMediaPlayerPlayingEventArgs()));
+            this.player.Paused += (s, e) => this.events.Add(() => this.Paused?.Invoke(this, new VlcMediaPlayerPausedEventArgs()));
+            this.player.Stopped += (s, e) => this.events.Add(() => this.Stopped?.Invoke(this, new VlcMediaPlayerStoppedEventArgs()));
+            this.player.EndReached += (s, e) => this.events.Add(() => this.EndReached?.Invoke(this, new VlcMediaPlayerEndReachedEventArgs()));
+            this.player.LengthChanged += (s, e) => this.events.Add(() => this.LengthChanged?.Invoke(this, new VlcMediaPlayerLengthChangedEventArgs(e.Length)));
+            this.player.TimeChanged += (s, e) => this.events.Add(() => this.TimeChanged?.Invoke(this, new VlcMediaPlayerTimeChangedEventArgs(e.Time)));
 
             Thread raiser = new Thread(() =>
             {
@@ -99,11 +99,6 @@ namespace Vlc.DotNet.Core
             });
             raiser.IsBackground = true;
             raiser.Start();
-        }
-
-        private void Raise(Action raise)
-        {
-            this.events.Add(raise);
         }
 
         public VlcAudio Audio { get; private set; }
