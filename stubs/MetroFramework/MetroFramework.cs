@@ -225,9 +225,10 @@ namespace MetroFramework.Controls
             int range = Math.Max(1, this.maximum - this.minimum);
             int thumb = (int)((long)(this.Width - ThumbWidth) * (this.value - this.minimum) / range);
             int middle = this.Height / 2;
+            SolidBrush brush = MetroBrushes.ForStyle(this.Style);
             e.Graphics.FillRectangle(Brushes.DarkGray, 0, middle - 1, this.Width, 3);
-            e.Graphics.FillRectangle(MetroBrushes.ForStyle(this.Style), 0, middle - 1, thumb, 3);
-            e.Graphics.FillRectangle(MetroBrushes.ForStyle(this.Style), thumb, 0, ThumbWidth, this.Height);
+            e.Graphics.FillRectangle(brush, 0, middle - 1, thumb, 3);
+            e.Graphics.FillRectangle(brush, thumb, 0, ThumbWidth, this.Height);
         }
     }
 }
