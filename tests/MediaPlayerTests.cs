@@ -198,14 +198,15 @@ namespace MediaPlayer.Tests
                 PictureBox picVolume = host.Field<PictureBox>("picVolume");
                 host.PlayUntilPlaying();
                 Host.WaitFor(() => host.Vlc.Audio.Volume >= 0, "the audio output");
+                // libvlc reports the mute a moment after it is asked for.
                 Host.Click(picVolume);
-                Assert.True(host.Vlc.Audio.IsMute);
+                Host.WaitFor(() => host.Vlc.Audio.IsMute, "the mute");
                 Assert.Equal(1, picVolume.Tag);
                 // Paused and muted: the icon goes back to the volume one as the mute is undone.
                 host.Player.pause();
                 Host.WaitFor(() => host.Vlc.State == MediaStates.Paused, "paused");
                 Host.Click(picVolume);
-                Assert.False(host.Vlc.Audio.IsMute);
+                Host.WaitFor(() => !host.Vlc.Audio.IsMute, "the mute undone");
                 Assert.Equal(0, picVolume.Tag);
 
                 MetroTrackBar trackVolume = host.Field<Panel>("panelControls").Controls.OfType<MetroTrackBar>().Single();
