@@ -307,12 +307,11 @@ namespace MediaPlayer
         {
             if (this.player.State == Vlc.DotNet.Core.Interops.Signatures.MediaStates.Playing)
             {
-                this.picPlay.Image = ImgHelper.ChangeImgColor(MyTube.Properties.Resources.pause, this.brush.Color);
                 // Player events may arrive off the UI thread, so control members are set through
-                // Invoke. The picPlay.Image assignments are the one exception and are made
-                // directly.
+                // Invoke.
                 this.picPlay.Invoke(new MethodInvoker(delegate
                 {
+                    this.picPlay.Image = ImgHelper.ChangeImgColor(MyTube.Properties.Resources.pause, this.brush.Color);
                     this.toolTip.SetToolTip(this.picPlay, "Pause");
                 }));
             }
@@ -359,9 +358,9 @@ namespace MediaPlayer
                         this.lblTotalTime.Text = "--:--:--";
                     }));
                 }
-                this.picPlay.Image = ImgHelper.ChangeImgColor(MyTube.Properties.Resources.play, this.brush.Color);
                 this.picPlay.Invoke(new MethodInvoker(delegate
                 {
+                    this.picPlay.Image = ImgHelper.ChangeImgColor(MyTube.Properties.Resources.play, this.brush.Color);
                     this.toolTip.SetToolTip(this.picPlay, "Play");
                 }));
             }

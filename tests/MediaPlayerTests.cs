@@ -27,6 +27,9 @@ namespace MediaPlayer.Tests
 
         static Host()
         {
+            // The player's events come off the UI thread: touching a control there throws, as it
+            // does on Windows under a debugger.
+            Control.CheckForIllegalCrossThreadCalls = true;
             // libvlc's mute and volume need a working sound output; a machine without a sound card
             // gets ALSA's null device.
             Environment.SetEnvironmentVariable("ALSA_CONFIG_PATH", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "asound.conf"));
