@@ -259,10 +259,10 @@ namespace MediaPlayer
                 if (ok)
                 {
                     // Idle test: whole seconds since the last keyboard or mouse input anywhere in
-                    // the session, compared to 3. Both tick counts are widened to long before
-                    // subtracting. Example: TickCount 10500 and dwTime 7400 give 3100 ms, which is
-                    // 3 s, so the controls hide.
-                    if ((((long)Environment.TickCount - (long)info.dwTime) / 1000) >= 3)
+                    // the session, compared to 3. The tick counts are subtracted in 32 bits, so
+                    // the difference stays right when they wrap. Example: TickCount 10500 and
+                    // dwTime 7400 give 3100 ms, which is 3 s, so the controls hide.
+                    if ((unchecked(Environment.TickCount - (int)info.dwTime) / 1000) >= 3)
                     {
 
                         // Cursor.Show/Hide keep a display counter, so mouseIsHide makes sure each
