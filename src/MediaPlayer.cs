@@ -144,8 +144,8 @@ namespace MediaPlayer
             if (this.player == null) return;
             try
             {
-                // With C# precedence, && binds tighter than the non short-circuit |. So the test
-                // reads: Playing, or (Paused and not muted). The icon is chosen before ToggleMute
+                // With C# precedence, the non short-circuit | binds tighter than &&. So the test
+                // reads: (Playing or Paused) and not muted. The icon is chosen before ToggleMute
                 // runs, so it shows the state after the toggle.
                 if (this.player.State == Vlc.DotNet.Core.Interops.Signatures.MediaStates.Playing | this.player.State == Vlc.DotNet.Core.Interops.Signatures.MediaStates.Paused && !this.player.Audio.IsMute)
                 {
