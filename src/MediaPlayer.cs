@@ -108,10 +108,10 @@ namespace MediaPlayer
                 if (string.IsNullOrEmpty(this.snapShotLocation))
                     this.snapShotLocation = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
 
-                // The file name is title, then the local time, as .jpg. The time format has no
-                // separators and a 12-hour hour, so two different moments can produce the same
-                // name.
-                FileInfo destination = new FileInfo(Path.Combine(this.snapShotLocation, this.title + "_" + DateTime.Now.ToString("dMyyhms") + ".jpg"));
+                // The file name is title, then the local time, as .jpg. The time fields have fixed
+                // widths and a 24-hour hour, so snapshots taken in different seconds get different
+                // names.
+                FileInfo destination = new FileInfo(Path.Combine(this.snapShotLocation, this.title + "_" + DateTime.Now.ToString("ddMMyyHHmmss") + ".jpg"));
                 this.player.TakeSnapshot(destination);
             }
             catch
