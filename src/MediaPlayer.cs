@@ -255,8 +255,7 @@ namespace MediaPlayer
             {
                 LASTINPUTINFO info = new LASTINPUTINFO();
                 info.cbSize = (uint)Marshal.SizeOf(info);
-                bool ok = GetLastInputInfo(ref info);
-                if (ok)
+                if (GetLastInputInfo(ref info))
                 {
                     // Idle test: whole seconds since the last keyboard or mouse input anywhere in
                     // the session, compared to 3. The tick counts are subtracted in 32 bits, so
@@ -294,7 +293,7 @@ namespace MediaPlayer
             // Seeking is refused past the downloaded part. The thumb position is turned into a
             // percent of the bar and compared to downloaded. Example: NewValue 150 of Maximum 300
             // is 50%, so with downloaded at 40 the scroll is ignored.
-            if (((double)e.NewValue / (double)this.trackTime.Maximum * 100d) >= this._downloaded) return;
+            if (((double)e.NewValue / this.trackTime.Maximum * 100d) >= this._downloaded) return;
             if (this.player.State == Vlc.DotNet.Core.Interops.Signatures.MediaStates.Playing | this.player.State == Vlc.DotNet.Core.Interops.Signatures.MediaStates.Paused)
             {
                 // The bar counts whole seconds, as set in Player_LengthChanged, while player.Time
