@@ -10,6 +10,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using Vlc.DotNet.Core;
+using Vlc.DotNet.Core.Interops.Signatures;
 
 namespace MediaPlayer
 {
@@ -78,7 +79,7 @@ namespace MediaPlayer
             if (this.player == null) return;
             try
             {
-                if (this.player.State == Vlc.DotNet.Core.Interops.Signatures.MediaStates.Playing)
+                if (this.player.State == MediaStates.Playing)
                 {
                     this.player.Pause();
                     this.timerChkIdle.Enabled = false;
@@ -147,7 +148,7 @@ namespace MediaPlayer
                 // With C# precedence, the non short-circuit | binds tighter than &&. So the test
                 // reads: (Playing or Paused) and not muted. The icon is chosen before ToggleMute
                 // runs, so it shows the state after the toggle.
-                if (this.player.State == Vlc.DotNet.Core.Interops.Signatures.MediaStates.Playing | this.player.State == Vlc.DotNet.Core.Interops.Signatures.MediaStates.Paused && !this.player.Audio.IsMute)
+                if (this.player.State == MediaStates.Playing | this.player.State == MediaStates.Paused && !this.player.Audio.IsMute)
                 {
                     this.picVolume.Image = ImgHelper.ChangeImgColor(MyTube.Properties.Resources.volume_mute, this.brush.Color);
                     this.picVolume.Tag = 1;
@@ -239,9 +240,9 @@ namespace MediaPlayer
         {
             // When the player is not playing, the cursor (if hidden) and controls are restored and
             // the timer stops itself. Otherwise the idle check runs.
-            if (this.player.State == Vlc.DotNet.Core.Interops.Signatures.MediaStates.Paused 
-                || this.player.State == Vlc.DotNet.Core.Interops.Signatures.MediaStates.Stopped
-                || this.player.State == Vlc.DotNet.Core.Interops.Signatures.MediaStates.NothingSpecial)
+            if (this.player.State == MediaStates.Paused 
+                || this.player.State == MediaStates.Stopped
+                || this.player.State == MediaStates.NothingSpecial)
             {
                 if (this.mouseIsHide)
                 {
@@ -294,7 +295,7 @@ namespace MediaPlayer
             // percent of the bar and compared to downloaded. Example: NewValue 150 of Maximum 300
             // is 50%, so with downloaded at 40 the scroll is ignored.
             if (((double)e.NewValue / this.trackTime.Maximum * 100d) >= this._downloaded) return;
-            if (this.player.State == Vlc.DotNet.Core.Interops.Signatures.MediaStates.Playing | this.player.State == Vlc.DotNet.Core.Interops.Signatures.MediaStates.Paused)
+            if (this.player.State == MediaStates.Playing | this.player.State == MediaStates.Paused)
             {
                 // The bar counts whole seconds, as set in Player_LengthChanged, while player.Time
                 // is in milliseconds, hence the factor of 1000.
@@ -304,7 +305,7 @@ namespace MediaPlayer
 
         private void Player_Status(object sender, EventArgs e)
         {
-            if (this.player.State == Vlc.DotNet.Core.Interops.Signatures.MediaStates.Playing)
+            if (this.player.State == MediaStates.Playing)
             {
                 // Player events may arrive off the UI thread, so control members are set through
                 // Invoke.
@@ -316,7 +317,7 @@ namespace MediaPlayer
             }
             else
             {
-                if (this.player.State == Vlc.DotNet.Core.Interops.Signatures.MediaStates.Stopped)
+                if (this.player.State == MediaStates.Stopped)
                 {
                     this.trackTime.Invoke(new MethodInvoker(delegate
                     {
@@ -331,7 +332,7 @@ namespace MediaPlayer
                         this.lblTotalTime.Text = "--:--:--";
                     }));
                 }
-                else if (this.player.State == Vlc.DotNet.Core.Interops.Signatures.MediaStates.Ended)
+                else if (this.player.State == MediaStates.Ended)
                 {
                     try
                     {
@@ -365,7 +366,7 @@ namespace MediaPlayer
             }
         }
 
-        private void Player_TimeChanged(object sender, Vlc.DotNet.Core.VlcMediaPlayerTimeChangedEventArgs e)
+        private void Player_TimeChanged(object sender, VlcMediaPlayerTimeChangedEventArgs e)
         {
             this.lblElapsedTime.Invoke(new MethodInvoker(delegate
                 {
@@ -377,7 +378,7 @@ namespace MediaPlayer
                 }));
         }
 
-        private void Player_LengthChanged(object sender, Vlc.DotNet.Core.VlcMediaPlayerLengthChangedEventArgs e)
+        private void Player_LengthChanged(object sender, VlcMediaPlayerLengthChangedEventArgs e)
         {
             this.lblTotalTime.Invoke(new MethodInvoker(delegate
                 {
