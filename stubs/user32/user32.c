@@ -1,8 +1,8 @@
 /* Stand-in for user32.dll's GetLastInputInfo, which Mono has no native library for off Windows.
  * Built as libuser32.so beside MediaPlayer.dll, where Mono finds it for "user32.dll". dwTime is the
  * moment of the last keyboard or mouse input on the X display, read from the MIT-SCREEN-SAVER
- * extension's idle time, in milliseconds on CLOCK_MONOTONIC, the clock of Mono's
- * Environment.TickCount. */
+ * extension's idle time, in milliseconds on CLOCK_MONOTONIC. Mono's Environment.TickCount follows
+ * that clock in coarse steps, a few milliseconds behind it. */
 #include <stdint.h>
 #include <time.h>
 #include <X11/Xlib.h>
