@@ -181,9 +181,10 @@ namespace MediaPlayer.Tests
                 host.PlayUntilPlaying();
                 Host.WaitFor(() => host.Field<MetroTrackBar>("trackTime").Value >= 1, "the time");
                 Host.Click(host.Button("Stop"));
-                Host.WaitFor(() => host.Field<Label>("lblElapsedTime").Text == "--:--:--", "the elapsed label");
+                // The Stopped handler sets the total label last.
+                Host.WaitFor(() => host.Field<Label>("lblTotalTime").Text == "--:--:--", "the total label");
                 Assert.Equal(MediaStates.Stopped, host.Vlc.State);
-                Assert.Equal("--:--:--", host.Field<Label>("lblTotalTime").Text);
+                Assert.Equal("--:--:--", host.Field<Label>("lblElapsedTime").Text);
                 Assert.Equal(0, host.Field<MetroTrackBar>("trackTime").Value);
                 Assert.Equal(1, host.Field<PictureBox>("picPlay").Tag);
                 Assert.False(host.Field<MetroProgressBar>("progress").Visible);
